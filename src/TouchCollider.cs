@@ -1,0 +1,7 @@
+using UnityEngine;
+
+public class TouchCollider : MonoBehaviour {
+
+    void OnMouseEnter() {
+    }
+}
