@@ -369,18 +369,3 @@ public class PoolManager : MonoBehaviour
 		return spawnType;
 	}
 }
-
-public enum SpawnDirection
-{
-	left = 0,
-	right = 1,
-	front = 2,
-	back = 3,
-}
-
-public enum CarState{
-	Stopped,
-	Normal,
-	Fast,
-	Slow
-}
