@@ -126,13 +126,16 @@ public class MainScreenManager : MonoBehaviour {
 
     private void OnSignIn()
     {
+        Social.localUser.Authenticate(success => managerScript.data.SetSignedState(success ? 1 : 0));
     }
 
     private void OnLeaderBoard()
     {
+        Social.ShowLeaderboardUI();
     }
 
     private void ShowGameCenter()
     {
+        gameCenterPanel.gameObject.SetActive(true);
     }
 }
