@@ -113,7 +113,7 @@ namespace UnityEngine
 		public static float realtimeSinceStartup { get { return (float)real; } }
 	}
 
-	public enum TouchPhase { Began, Moved, Stationary, Ended, Canceled }
+	public enum TouchPhase { Began, Moved, Stationary, Ended }
 
 	public enum KeyCode { Escape = 27 }
 
