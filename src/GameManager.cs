@@ -42,6 +42,8 @@ public class GameManager : MonoBehaviour {
 
     public int minSpeed;
     public int maxSpeed; 
+    private int startMinSpeed;
+    private int startMaxSpeed;
 
     private float freezePowerDuration = 5; 
     private float slowPowerDuration = 5;
@@ -127,6 +129,8 @@ public class GameManager : MonoBehaviour {
         // A special vehicle is scheduled at each multiple of this value. It drops by one every 31
         // points and never goes below 11.
         specialVehicleModulus = 23;
+        startMinSpeed = minSpeed;
+        startMaxSpeed = maxSpeed;
 
         currentPowerType = PowerType.PowerType_None; 
         score = 0;
@@ -370,6 +374,8 @@ public class GameManager : MonoBehaviour {
 
         pauseButton.Play(true);
         cancelSpawn = true;
+        // A running power ends with the game, so its timer cannot restart spawning or cars.
+        CancelInvoke("CheckForPowerDuration");
         Invoke("StopCarsOnCrash", 3f);
         tweenTapToContinue.Play(true);
         totalGameDuration = Time.timeSinceLevelLoad - gameStartTime;
@@ -725,6 +731,12 @@ public class GameManager : MonoBehaviour {
         score = 0;
         scoresLabel.text = "Score:" + score;
         data.SetCurrentScore(score);
+        // The difficulty and the scheduled power and special vehicle start over too.
+        minSpeed = startMinSpeed;
+        maxSpeed = startMaxSpeed;
+        specialVehicleModulus = 23;
+        scoreForPower = 0;
+        scoreForSpecialVehicle = 0;
     }
 
     private void RefreshPowerUps()
@@ -732,6 +744,10 @@ public class GameManager : MonoBehaviour {
         tweenFreezePowerUp.Play(false);
         tweenSlowDownPowerUp.Play(false);
         tweenStopAllPowerUp.Play(false);
+        // Ends a power that a crash cut short, as CheckForPowerDuration would have.
+        currentPowerType = PowerType.PowerType_None;
+        currentFreezeType = FreezeType.FreezeType_None;
+        poolManagerScript.minSpawnTime = 0.6f;
     }
 
     /// <summary>

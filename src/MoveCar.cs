@@ -36,7 +36,7 @@ public class MoveCar : MonoBehaviour {
 		lightCar.SetActive (false);
 		vehicleSmoke = GameObject.FindGameObjectWithTag("VehicleSmoke");
 		vehicleSmoke.SetActive (false);
-		lights= GameObject.Find ("Lights");
+		lights= transform.Find ("Lights").gameObject;
 		blink = false;
 		blinkTime = 0;
 		isCollided = false;
@@ -65,7 +65,7 @@ public class MoveCar : MonoBehaviour {
 	}
 	
 	public void UpdateCurrentStateToNormal(){
-		if (currentCarState != CarState.Fast || currentCarState != CarState.Stopped) {
+		if (currentCarState != CarState.Fast && currentCarState != CarState.Stopped) {
 			currentCarState = CarState.Normal;
 		}
 	}
@@ -197,6 +197,11 @@ public class MoveCar : MonoBehaviour {
 		}
 	}
 	
+	// A car that crashed is clear again when it goes back to the pool, at the wall or on a restart.
+	void OnDisable(){
+		isCollided = false;
+	}
+	
 	public void SetCarState(CarState currentState){
 		currentCarState = currentState;
 	}
@@ -258,11 +263,11 @@ public class MoveCar : MonoBehaviour {
 			gameManager.UpdateScoreAndCheckForPower();
 			scoreCounter = 0;
 			numberofTimesPassed++;
-		}
-		
-		if ((numberofTimesPassed % 12) == 0) {
-			if(updatedSpeed <= 20){
-				updatedSpeed = updatedSpeed + 1;
+			
+			if ((numberofTimesPassed % 12) == 0) {
+				if(updatedSpeed <= 20){
+					updatedSpeed = updatedSpeed + 1;
+				}
 			}
 		}
 	}

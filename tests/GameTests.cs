@@ -272,7 +272,13 @@ public class GameTests
 		Play ();
 		s.manager.UpdateScoreAndCheckForPower ();
 		s.manager.UpdateScoreAndCheckForPower ();
-		Until (() => s.manager.isTouchToContinue, 30);
+		// A freeze is kept going, so its timer still runs when the crash comes.
+		Until (() => {
+			if (s.manager.currentPowerType == PowerType.PowerType_None)
+				s.manager.SetCurrentPowerTypeAndStartPower (PowerType.PowerType_Freeze);
+			return s.manager.isTouchToContinue;
+		}, 30);
+		MoveCar[] atCrash = Cars ();
 		Assert.Equal ("vehicleCrashSound", GameObject.Find ("EnviornmentListener").audio.clip.name);
 		Assert.Equal (Direction.Forward, s.manager.tweenTapToContinue.direction);
 		s.Do ("wait 0.1");
@@ -285,12 +291,16 @@ public class GameTests
 		Vector3[] stopped = Cars ().Select (c => c.transform.position).ToArray ();
 		s.Do ("wait 1");
 		Assert.Equal (stopped, Cars ().Select (c => c.transform.position));
+		Assert.Empty (Cars ().Except (atCrash));
+		Assert.All (Cars (), c => Assert.Equal (CarState.Stopped, c.currentCarState));
 		int score = PlayerPrefs.GetInt ("CurrentScore");
 		Assert.True (score >= 2);
 		Assert.Equal ("Your Score : " + score, s.manager.currentScoreLabel.text);
 		Assert.Equal (score, PlayerPrefs.GetInt ("HighScore"));
 		Assert.Equal (Direction.Forward, s.manager.tweenGameOver.direction);
 		Assert.Equal (1, s.ads.adsAskedFor);
+		s.Do ("press Restart");
+		Assert.Equal (FreezeType.FreezeType_None, s.manager.currentFreezeType);
 	}
 
 	[Fact]
@@ -317,7 +327,9 @@ public class GameTests
 	public void RestartAfterGameOverClearsTheCrossingWithAWhiteFlash ()
 	{
 		Crash ();
+		MoveCar crashed = Cars ().First (c => (bool)typeof(MoveCar).GetField ("isCollided", BindingFlags.Instance | BindingFlags.NonPublic).GetValue (c));
 		s.Do ("tap 400 400");
+		s.pool.spawnTime = 1000;
 		s.Do ("press Restart");
 		Assert.True (Cars ().Length <= 1);
 		Assert.All (Cars (), c => Assert.Equal (CarState.Normal, c.currentCarState));
@@ -332,6 +344,16 @@ public class GameTests
 		}
 		Assert.InRange (peak, 0.39f, 0.41f);
 		Assert.InRange (s.manager.fadeOutTest.alpha, -0.01f, 0.01f);
+		// A car from the crash, when it comes again, stops for a tap and drives on.
+		SpawnDirection direction = (SpawnDirection)Array.IndexOf (new[] { "LeftCar", "FrontCar", "RightCar", "BackCar" }, crashed.tag);
+		while (!crashed.gameObject.activeSelf) {
+			s.Do ("wait 1.5");
+			Spawn (direction);
+		}
+		Touch ("tap", crashed);
+		Assert.Equal (CarState.Stopped, crashed.currentCarState);
+		s.Do ("wait 6");
+		Assert.Equal (CarState.Normal, crashed.currentCarState);
 	}
 
 	[Fact]
@@ -426,6 +448,12 @@ public class GameTests
 	{
 		Play (true);
 		TweenPosition[] offers = { s.manager.tweenFreezePowerUp, s.manager.tweenSlowDownPowerUp, s.manager.tweenStopAllPowerUp };
+		// A game that got to 64 leaves nothing behind for the next one.
+		for (int score = 1; score <= 64; score++)
+			s.manager.UpdateScoreAndCheckForPower ();
+		s.Do ("press Restart");
+		s.pool.spawnTime = 1000;
+		Assert.Equal (6, s.manager.minSpeed);
 		List<int> specials = new List<int> (), powers = new List<int> ();
 		// No frame runs, so only these calls score; each offer is hidden again once counted.
 		for (int score = 1; score <= 70; score++) {
@@ -478,10 +506,15 @@ public class GameTests
 	}
 
 	[Fact]
-	public void StopAllHaltsTrafficAndSpawningAndSlowDownSlowsItForAboutSixSeconds ()
+	public void SlowDownSlowsTrafficAndStopAllHaltsItAndSpawningForAboutSixSecondsEach ()
 	{
 		Play (true);
 		MoveCar car = Spawn (SpawnDirection.back);
+		s.manager.SetCurrentPowerTypeAndStartPower (PowerType.PowerType_SlowDown);
+		Assert.Equal (CarState.Slow, car.currentCarState);
+		Assert.Equal (1.1f, s.pool.minSpawnTime);
+		s.Do ("wait 6.2");
+		Assert.Equal (0.6f, s.pool.minSpawnTime);
 		s.manager.SetCurrentPowerTypeAndStartPower (PowerType.PowerType_StopAll);
 		Vector3 at = car.transform.position;
 		s.Do ("wait 5.8");
@@ -492,10 +525,5 @@ public class GameTests
 		Assert.Equal (CarState.Normal, car.currentCarState);
 		s.Do ("wait 1.3");
 		Assert.True (Cars ().Length > 1);
-		s.manager.SetCurrentPowerTypeAndStartPower (PowerType.PowerType_SlowDown);
-		Assert.All (Cars (), c => Assert.Equal (CarState.Slow, c.currentCarState));
-		Assert.Equal (1.1f, s.pool.minSpawnTime);
-		s.Do ("wait 6.2");
-		Assert.Equal (0.6f, s.pool.minSpawnTime);
 	}
 }

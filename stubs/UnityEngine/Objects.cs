@@ -227,6 +227,12 @@ namespace UnityEngine
 			}
 		}
 
+		// A direct child by name, active or not.
+		public Transform Find (string name)
+		{
+			return children.Find (child => child.name == name);
+		}
+
 		float WorldYaw { get { return yaw + (parentTransform == null ? 0 : parentTransform.WorldYaw); } }
 
 		public Vector3 position {
