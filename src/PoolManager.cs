@@ -249,7 +249,7 @@ public class PoolManager : MonoBehaviour
 	public void SpawnVehicles (SpawnDirection direction,bool isSpecialVehicle)
 	{  
 		int carTexture = GetRandomTexture();
-		GameObject vehicle = isSpecialVehicle ? GetObject (tagArray [4]) :GetObject (tagArray [(int)direction]); 
+		GameObject vehicle = isSpecialVehicle ? GetObject (tagArray [(int)VehicleType.specialVehicle]) :GetObject (tagArray [(int)direction]); 
 		Transform spawnPoint = spawnPointsArr [(int)direction];
 		SpawnPoint spawnHelp = spawnPoint.GetComponent<SpawnPoint> ();
 		
@@ -334,16 +334,16 @@ public class PoolManager : MonoBehaviour
 					break;
 				}
 			}else{
-				MoveCar carCar = vehicle.GetComponent<MoveCar>();
-				carCar.lightCar.SetActive(false);
-				carCar.vehicleSmoke.SetActive(false);
+				MoveCar car = vehicle.GetComponent<MoveCar>();
+				car.lightCar.SetActive(false);
+				car.vehicleSmoke.SetActive(false);
 				if(manager.currentPowerType == PowerType.PowerType_SlowDown){
-					carCar.SlowDownCar();
+					car.SlowDownCar();
 				}else{
-					carCar.SetCarState(CarState.Normal);
-					carCar.SetSpeed();
+					car.SetCarState(CarState.Normal);
+					car.SetSpeed();
 				}
-				carCar.isStateFastToNormal = false;
+				car.isStateFastToNormal = false;
 			}
 		}
 	}
