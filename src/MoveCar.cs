@@ -221,11 +221,11 @@ public class MoveCar : MonoBehaviour {
 				isCollided = true;
 				isStop = true;
 				
-				int speed2;
+				int otherSpeed;
 				if(other.collider.tag == "SpecialVehicle"){
-					speed2 = other.transform.GetComponent<SpecialVehicle>().GetSpeed();
+					otherSpeed = other.transform.GetComponent<SpecialVehicle>().GetSpeed();
 				}else{
-					speed2 = other.transform.GetComponent<MoveCar>().speed;
+					otherSpeed = other.transform.GetComponent<MoveCar>().speed;
 				}
 				
 				other.rigidbody.constraints = RigidbodyConstraints.None;
@@ -233,7 +233,7 @@ public class MoveCar : MonoBehaviour {
 				
 				if (!gameManager.crashed) {
 					rigidbody.AddForce (transform.forward * rigidbody.mass / 2 * ((speed > 0) ? speed : 0), ForceMode.Impulse);
-					other.rigidbody.AddForce (other.transform.forward * other.rigidbody.mass / 2 * ((speed2 > 0) ? speed2 : 0), ForceMode.Impulse);
+					other.rigidbody.AddForce (other.transform.forward * other.rigidbody.mass / 2 * ((otherSpeed > 0) ? otherSpeed : 0), ForceMode.Impulse);
 					gameManager.VehicleCrashed ();
 				}
 				

@@ -49,11 +49,11 @@ public class TouchInput : MonoBehaviour {
 	int tapCount = 0;
 
 	GameManager manager;
-	MainScreenManager playGameAfterTut;
+	MainScreenManager buttonsManager;
 
 	void Start(){
 		manager = GetComponent<GameManager>();
-		playGameAfterTut = GameObject.Find( "ButtonsManager" ).GetComponent<MainScreenManager>();
+		buttonsManager = GameObject.Find( "ButtonsManager" ).GetComponent<MainScreenManager>();
 		counter = 0;
 		tapCount = 0;
 		isMoved = false;
@@ -91,14 +91,14 @@ public class TouchInput : MonoBehaviour {
 
 					case TouchPhase.Moved:
 						if (isTouchedX) {
-							float x1 = touch.position.x - startX;
-							if (x1 > touchSlideValue) {
+							float slideX = touch.position.x - startX;
+							if (slideX > touchSlideValue) {
 								if (hit.collider.tag == "LCar") {
 									carObj.SetCarState (CarState.Fast);
 									carObj.isStop = false;
 									isMoved = true;
 								}
-							} else if (x1 < -touchSlideValue) {
+							} else if (slideX < -touchSlideValue) {
 								if (hit.collider.tag == "RCar") {
 									carObj.SetCarState (CarState.Fast);
 									carObj.isStop = false;
@@ -107,14 +107,14 @@ public class TouchInput : MonoBehaviour {
 							}
 						}
 						if (isTouchedY) {
-							float y1 = touch.position.y - startY;
-							if (y1 > touchSlideValue) {
+							float slideY = touch.position.y - startY;
+							if (slideY > touchSlideValue) {
 								if (hit.collider.tag == "BCar") {
 									carObj.SetCarState (CarState.Fast);
 									carObj.isStop = false;
 									isMoved = true;
 								}
-							} else if (y1 < -touchSlideValue) {
+							} else if (slideY < -touchSlideValue) {
 								if (hit.collider.tag == "FCar") {
 									carObj.SetCarState (CarState.Fast);
 									carObj.isStop = false;
@@ -181,7 +181,7 @@ public class TouchInput : MonoBehaviour {
 
 				if(!manager.tutorialHelp)
 				{
-					playGameAfterTut.PlayAfterTutorial();
+					buttonsManager.PlayAfterTutorial();
 				}
 				tapCount = 0;
 				break;
