@@ -56,7 +56,7 @@ public class GameManager : MonoBehaviour {
     private int scoreForSpecialVehicle;
     private int scoreForPower;
 
-    private PowerType getPower;
+    private PowerType offeredPower;
 
     public bool isMainMenu;
     public bool isGameOver;
@@ -246,22 +246,22 @@ public class GameManager : MonoBehaviour {
     //----------------------GamePlay Methods----------------------------------
     private void AddPower()
     {
-        // The chosen power is kept in getPower so TweenBack can start the same one later. Nothing
+        // The chosen power is kept in offeredPower so TweenBack can start the same one later. Nothing
         // takes effect until then.
-        getPower = GetPowerUpType();
-        if(getPower == PowerType.PowerType_Freeze)
+        offeredPower = GetPowerUpType();
+        if(offeredPower == PowerType.PowerType_Freeze)
         {
             tweenFreezePowerUp.Play(true);
         }
-        else if(getPower == PowerType.PowerType_SlowDown)
+        else if(offeredPower == PowerType.PowerType_SlowDown)
         {
             tweenSlowDownPowerUp.Play(true);
         }
-        else if(getPower == PowerType.PowerType_StopAll)
+        else if(offeredPower == PowerType.PowerType_StopAll)
         {
             tweenStopAllPowerUp.Play(true);
         }
-        StartCoroutine(CurrentPowerUpTimer(getPower));
+        StartCoroutine(CurrentPowerUpTimer(offeredPower));
         
     }
 
@@ -458,18 +458,18 @@ public class GameManager : MonoBehaviour {
     {
         if (pPowerType == PowerType.PowerType_SlowDown)
         {
-            return freezePowerDuration;
+            return slowPowerDuration;
         }
         else if (pPowerType == PowerType.PowerType_Freeze)
         {
-            return slowPowerDuration;
+            return freezePowerDuration;
         }
         else//Default to stop
         {
             return stopPowerDuration;
         }
     }
-	#region Game Over and Restroat Methods
+	#region Game Over and Restart Methods
     /// <summary>
     /// The delayed stop is cancelled first so StopCarsOnCrash does not run again after the
     /// immediate call. The high score is stored before the labels read it back.
@@ -662,22 +662,22 @@ public class GameManager : MonoBehaviour {
     /// </summary>
     private void TweenBack()
     {
-        if (getPower == PowerType.PowerType_Freeze)
+        if (offeredPower == PowerType.PowerType_Freeze)
         {
             tweenFreezePowerUp.Play(false);
         }
-        else if (getPower == PowerType.PowerType_SlowDown)
+        else if (offeredPower == PowerType.PowerType_SlowDown)
         {
             tweenSlowDownPowerUp.Play(false);
         }
-        else if (getPower == PowerType.PowerType_StopAll)
+        else if (offeredPower == PowerType.PowerType_StopAll)
         {
             tweenStopAllPowerUp.Play(false);
         }
 
         tweenClock.Play(true);
         StartCoroutine(SpinClockDial());
-		SetCurrentPowerTypeAndStartPower(getPower);
+		SetCurrentPowerTypeAndStartPower(offeredPower);
     }
 
     IEnumerator SpinClockDial()
